@@ -51,12 +51,21 @@ namespace Quasaren.Minedex.PPT.Config
             return defaultConfig;
         }
 
+        /// <summary>
+        /// The address of a host. With the "server" setting, every host is a folder of that server.
+        /// </summary>
+        private static String getHost(String name)
+        {
+            object server = ConfigUtil.GetConfigValue("server");
+            return server == null ? "https://" + name + ".edu-portal.example/" : server + name + "/";
+        }
+
         //api base
-        public static string BaseUrl = "https://" + getDomain() + ".edu-portal.example/api-addinppt/";
-        public static string HHBaseUrl = "https://" + getDomain() + ".edu-portal.example/api-hh/";
+        public static string BaseUrl = getHost(getDomain()) + "api-addinppt/";
+        public static string HHBaseUrl = getHost(getDomain()) + "api-hh/";
 
         //建议 base
-        public static string SuggestionBaseUrl = "https://api-suggestion-" + getDomain() + ".edu-portal.example/";
+        public static string SuggestionBaseUrl = getHost("api-suggestion-" + getDomain());
 
         //检查权限接口
         public static string CheckComponentPermissionUrl = BaseUrl + "component/permission/{id}";
@@ -91,7 +100,7 @@ namespace Quasaren.Minedex.PPT.Config
         public static string UserSettingUrl = BaseUrl + "user/setting";
 
         //网站
-        public static string WebsiteUrl = "https://" + getWebsiteDomain() + ".edu-portal.example/";
+        public static string WebsiteUrl = getHost(getWebsiteDomain());
 
         //用户信息访问地址
         public static string UserInfoUrl = WebsiteUrl + "user/portrait";
@@ -106,7 +115,7 @@ namespace Quasaren.Minedex.PPT.Config
         public static string RechargeUrl = WebsiteUrl + "user/account";
 
         //静态子网站URL
-        public static string BaseHtmlUrl = "https://" + getDomain() + ".edu-portal.example/ppt/";
+        public static string BaseHtmlUrl = getHost(getDomain()) + "ppt/";
 
         //登录网站
         public static string LoginWebUrl = BaseHtmlUrl + "login/login.html";

@@ -6,7 +6,6 @@ using Quasaren.Minedex.PPT.Entity;
 using Quasaren.Minedex.PPT.Helper.Http;
 using Quasaren.Minedex.PPT.Helper.Logger;
 using Quasaren.Minedex.PPT.Util;
-using Message = Quasaren.Minedex.PPT.Entity.Message;
 
 namespace Quasaren.Minedex.PPT.Helper.MQ {
     class MQReceiver {
@@ -99,7 +98,7 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
             if (state < 0) {
                 Log.Error(GetType(), string.Format("下载素材{0}出错,Msg:{1}", id, eventBody.msg));
             }
-            Addin.HideProgress(id);
+            global::Quasaren.Minedex.PPT.Addin.HideProgress(id);
         }
     }
 }

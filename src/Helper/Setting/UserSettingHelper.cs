@@ -35,7 +35,7 @@ namespace Quasaren.Minedex.PPT.Helper.Setting {
                 }
                 if (userSetting != null) {
                     WriteSettingFile(userSetting);
-                    Addin.SetUserSetting();
+                    global::Quasaren.Minedex.PPT.Addin.SetUserSetting();
                 }
             });
         }
