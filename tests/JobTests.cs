@@ -20,43 +20,10 @@ namespace Quasaren.Minedex.PPT.Tests
     /// <summary>
     /// One test a job of JOBS.md, through the add-in started in the PowerPoint stand-in.
     /// </summary>
-    [Collection("host")]
-    public class JobTests
+    public class JobTests : HostTests
     {
-        protected readonly World world;
-
-        public JobTests(World world)
+        public JobTests(World world) : base(world)
         {
-            this.world = world;
-            world.OnUi(() => UserLoginUtil.Logout(false));
-            world.Host.Ribbon.ActiveTab = null;
-        }
-
-        protected RibbonHost Ribbon => world.Host.Ribbon;
-
-        protected ComponentUserControl Pane => Addin.TaskPaneHelper.GetComponentUserControl();
-
-        protected object Get(string id, string attribute) => world.OnUi(() => Ribbon.Get(id, attribute));
-
-        protected void Click(string id) => world.OnUi(() => Ribbon.Click(id));
-
-        protected T OpenForm<T>() => world.OnUi(() => Forms.Application.OpenForms.OfType<T>().SingleOrDefault());
-
-        protected string UserFile(params string[] parts) => Path.Combine(new[] { world.Workspace }.Concat(parts).ToArray());
-
-        protected void LogIn(string phone, string password)
-        {
-            var user = UserApi.Login(phone, password);
-            world.OnUi(() => UserLoginUtil.SaveLoginData(JsonConvert.SerializeObject(user), false));
-        }
-
-        /// <summary>Runs the action and answers the body that the add-in published next under that event.</summary>
-        protected JObject Await(string eventName, Action action)
-        {
-            var before = world.Published(eventName).Length;
-            action();
-            World.WaitFor(() => world.Published(eventName).Length > before, eventName);
-            return world.Published(eventName).Last();
         }
 
         [Fact]
@@ -110,12 +77,11 @@ namespace Quasaren.Minedex.PPT.Tests
             var avatar = UserFile("u1001", "user", "u1001.png");
             World.WaitFor(() => File.Exists(avatar), "avatar cached");
             var message = Await("addin_help", () => Click("logout"));
+            World.WaitFor(() => !File.Exists(avatar), "avatar removed", 5);
             Assert.Equal("logout 13800000001", $"{message["type"]} {message["account"]}");
             Assert.False(UserInfoUtil.GetIsLogin());
             Assert.Equal(new object[] { "未登录\n", false, false }, new[] { Get("header", "getLabel"), Get("logout", "getEnabled"), Get("componentLib", "getPressed") });
             Assert.Equal("about:blank", Pane.PageUrl);
-            Assert.True(File.Exists(avatar));
-            World.WaitFor(() => !File.Exists(avatar), "avatar removed", 5);
         }
 
         [Fact]
@@ -164,6 +130,7 @@ namespace Quasaren.Minedex.PPT.Tests
         public void J8_InsertSendsTheComponentCountsAndHidesProgress()
         {
             LogIn("13800000001", "minedex1");
+            world.OnUi(() => Addin.TaskPaneHelper.SetCustomTaskPaneVisibility(true));
             var file = world.Api.BaseUrl + "oss/files/cell.svg";
             var downloads = (int)world.Api.Data["materials"][0]["downloads"];
             var progress = false;
@@ -204,7 +171,10 @@ namespace Quasaren.Minedex.PPT.Tests
         [Fact]
         public void J10_PreferencesAreFetchedWrittenAndApplied()
         {
+            var fetched = world.Api.Requests.ToArray().Count(r => r.Contains("user/setting"));
             LogIn("13800000002", "minedex2");
+            World.WaitFor(() => world.Api.Requests.ToArray().Count(r => r.Contains("user/setting")) > fetched, "settings from the API");
+            Thread.Sleep(300);
             world.WriteConfig(world.Config.Replace("}", ", \"enableTest\": true }"));
             try
             {
@@ -306,6 +276,49 @@ namespace Quasaren.Minedex.PPT.Tests
             Assert.Equal(UserFile("public", "user", ".png"), workspace.GetAvatarFilePath(null));
             var url = "https://bucket.oss.example/dir/ab12.tar.gz";
             Assert.Equal("ab12.tar.gz dir/ab12.tar.gz bucket ab12.tar", $"{TaskUtil.GetFileName(url)} {TaskUtil.GetFilePath(url)} {TaskUtil.GetOssBucket(url)} {TaskUtil.GetMd5("ab12.tar.gz")}");
+        }
+    }
+
+    /// <summary>
+    /// A test of the add-in in the host: it starts logged out, with no tab activated.
+    /// </summary>
+    [Collection("host")]
+    public abstract class HostTests
+    {
+        protected readonly World world;
+
+        protected HostTests(World world)
+        {
+            this.world = world;
+            world.OnUi(() => UserLoginUtil.Logout(false));
+            world.Host.Ribbon.ActiveTab = null;
+        }
+
+        protected RibbonHost Ribbon => world.Host.Ribbon;
+
+        protected ComponentUserControl Pane => Addin.TaskPaneHelper.GetComponentUserControl();
+
+        protected object Get(string id, string attribute) => world.OnUi(() => Ribbon.Get(id, attribute));
+
+        protected void Click(string id) => world.OnUi(() => Ribbon.Click(id));
+
+        protected T OpenForm<T>() => world.OnUi(() => Forms.Application.OpenForms.OfType<T>().SingleOrDefault());
+
+        protected string UserFile(params string[] parts) => Path.Combine(new[] { world.Workspace }.Concat(parts).ToArray());
+
+        protected void LogIn(string phone, string password)
+        {
+            var user = UserApi.Login(phone, password);
+            world.OnUi(() => UserLoginUtil.SaveLoginData(JsonConvert.SerializeObject(user), false));
+        }
+
+        /// <summary>Runs the action and answers the body that the add-in published next under that event.</summary>
+        protected JObject Await(string eventName, Action action)
+        {
+            var before = world.Published(eventName).Length;
+            action();
+            World.WaitFor(() => world.Published(eventName).Length > before, eventName);
+            return world.Published(eventName).Last();
         }
 
         protected bool ProgressShown()

@@ -37,6 +37,7 @@ namespace Quasaren.Minedex.PPT.Helper.Logger {
             var logDir = WorkspaceInitor.Instance().GetLogDir(userId);
             RollingFileAppender roller = new RollingFileAppender() { AppendToFile=true, File=logDir + DateTime.Now.ToString("yyyy-MM-dd") + ".log", Layout= patternLayout, MaxSizeRollBackups=5, MaximumFileSize="50MB", RollingStyle = RollingFileAppender.RollingMode.Size, StaticLogFileName=true };
             roller.ActivateOptions();
+            hierarchy.Root.RemoveAllAppenders();
             hierarchy.Root.AddAppender(roller);
             hierarchy.Root.Level = Level.Info;
             hierarchy.Configured = true;

@@ -33,6 +33,8 @@ namespace Quasaren.Minedex.PPT.UI.Control
             webBrowser.ObjectForScripting = this;
             Controls.Add(webBrowser);
             Controls.Add(progressLabel);
+            // The pane starts on a blank page.
+            SetWebBrowserUrl(string.Empty);
         }
 
         public void ChooseComponentTab(string componentTab)
