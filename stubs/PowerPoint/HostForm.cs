@@ -20,9 +20,9 @@ namespace PowerPoint
         public TaskPaneFactory Panes { get; private set; }
         public readonly TextBox Slide = new TextBox { Multiline = true, Dock = DockStyle.Fill, Font = new Font(FontFamily.GenericSansSerif, 18) };
 
-        private readonly FlowLayoutPanel ribbonPanel = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
+        private readonly FlowLayoutPanel ribbonPanel = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 120 };
         private readonly Panel paneArea = new Panel { Dock = DockStyle.Right, AutoSize = true };
-        private readonly ToolStripComboBox presentations = new ToolStripComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ToolStripComboBox presentations = new ToolStripComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 400 };
         private string lastSelection = string.Empty;
         private int newCount = 1;
 

@@ -114,8 +114,8 @@ namespace PowerPoint
                 panel.Controls.Add(new Label { Text = title, AutoSize = true, Font = new Font(panel.Font, FontStyle.Bold) });
                 foreach (var group in tab.Elements())
                 {
-                    var box = new GroupBox { Text = (string)group.Attribute("label"), AutoSize = true };
-                    var row = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true };
+                    var box = new GroupBox { Text = (string)group.Attribute("label"), AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
+                    var row = new FlowLayoutPanel { Location = new Point(4, 16), AutoSize = true, WrapContents = false };
                     row.Controls.AddRange(group.Elements().Select(MakeControl).ToArray());
                     box.Controls.Add(row);
                     panel.Controls.Add(box);
