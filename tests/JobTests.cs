@@ -131,7 +131,7 @@ namespace Quasaren.Minedex.PPT.Tests
         {
             LogIn("13800000001", "minedex1");
             world.OnUi(() => Addin.TaskPaneHelper.SetCustomTaskPaneVisibility(true));
-            var file = world.Api.BaseUrl + "oss/files/cell.svg";
+            var file = world.Api.BaseUrl + "oss/files/细胞.svg";
             var downloads = (int)world.Api.Data["materials"][0]["downloads"];
             var progress = false;
             var body = Await("addin_help", () => progress = world.OnUi(() =>
@@ -144,7 +144,7 @@ namespace Quasaren.Minedex.PPT.Tests
             Assert.Equal(file, (string)JObject.Parse((string)body["data"])["component"]["file"]);
             World.WaitFor(() => (int)world.Api.Data["materials"][0]["downloads"] == downloads + 1, "download counted");
             World.WaitFor(() => !world.OnUi(ProgressShown), "progress hidden");
-            Assert.True(File.Exists(UserFile("downloads", "m1", "cell.svg")));
+            Assert.True(File.Exists(UserFile("downloads", "m1", "细胞.svg")));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Minedex;
 using Newtonsoft.Json.Linq;
 using PowerPoint;
@@ -28,6 +29,8 @@ namespace Quasaren.Minedex.PPT.Tests
         public readonly ApiServer Api;
         public readonly AppRouter App;
         public HostForm Host;
+        private readonly string savedWorkspace = UserInfoUtil.GetWorkspace();
+        private readonly string savedUserInfo = (string)Registry.CurrentUser.OpenSubKey(@"Software\Minedex\PPT")?.GetValue("userInfo");
 
         public World()
         {
@@ -43,7 +46,7 @@ namespace Quasaren.Minedex.PPT.Tests
             App.Start();
             var ui = new Thread(() =>
             {
-                Host = new HostForm(Path.Combine(Workspace, "a.pptx"));
+                Host = new HostForm(Path.Combine(Workspace, "课件.pptx"));
                 System.Windows.Forms.Application.Run(Host);
             }) { IsBackground = true };
             ui.SetApartmentState(ApartmentState.STA);
@@ -94,6 +97,9 @@ namespace Quasaren.Minedex.PPT.Tests
             OnUi(() => Host.Close());
             App.Stop();
             Api.Stop();
+            UserInfoUtil.SetWorkspace(savedWorkspace);
+            UserInfoUtil.SetUserInfo(savedUserInfo);
+            Directory.Delete(Workspace, true);
         }
 
         private static int FreePort()

@@ -57,7 +57,7 @@ namespace Minedex
             var request = context.Request;
             var body = new StreamReader(request.InputStream).ReadToEnd();
             // The first folder stands for the host name: prod, www, api-suggestion-prod, oss, ...
-            var parts = request.Url.AbsolutePath.Trim('/').Split(new[] { '/' }, 2);
+            var parts = Uri.UnescapeDataString(request.Url.AbsolutePath).Trim('/').Split(new[] { '/' }, 2);
             var path = parts.Length > 1 ? parts[1] : string.Empty;
             byte[] answer;
             string shown;

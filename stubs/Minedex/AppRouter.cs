@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using NetMQ;
@@ -56,7 +57,7 @@ namespace Minedex
         private void Receive(NetMQMessage message)
         {
             var client = message.First.ConvertToString();
-            var json = JObject.Parse(message.Last.ConvertToString());
+            var json = JObject.Parse(message.Last.ConvertToString(Encoding.UTF8));
             json["from"] = client;
             lock (Messages)
             {
@@ -114,7 +115,7 @@ namespace Minedex
                 var folder = Directory.CreateDirectory(Path.Combine(downloadDir, id)).FullName;
                 using (var client = new WebClient())
                 {
-                    client.DownloadFile(url, Path.Combine(folder, Path.GetFileName(new Uri(url).AbsolutePath)));
+                    client.DownloadFile(url, Path.Combine(folder, Path.GetFileName(new Uri(url).LocalPath)));
                 }
                 Console.WriteLine($"app: inserts {id} from {folder}");
             }
