@@ -182,7 +182,7 @@ namespace Quasaren.Minedex.PPT.Tests
                 var form = OpenForm<UserFavoriteSettingForm>();
                 world.OnUi(() => form.Close());
                 World.WaitFor(() => Ribbon.ActiveTab == "minedexTab", "the fixed enabled set applied");
-                Assert.Equal("{\"minedexTabSelected\":true,\"suggestion\":true}", File.ReadAllText(UserFile("u1002", "user", "setting.json")));
+                World.WaitFor(() => File.ReadAllText(UserFile("u1002", "user", "setting.json")) == "{\"minedexTabSelected\":true,\"suggestion\":true}", "the fixed enabled set written");
             }
             finally
             {
@@ -276,6 +276,7 @@ namespace Quasaren.Minedex.PPT.Tests
             Assert.Equal(UserFile("public", "user", ".png"), workspace.GetAvatarFilePath(null));
             var url = "https://bucket.oss.example/dir/ab12.tar.gz";
             Assert.Equal("ab12.tar.gz dir/ab12.tar.gz bucket ab12.tar", $"{TaskUtil.GetFileName(url)} {TaskUtil.GetFilePath(url)} {TaskUtil.GetOssBucket(url)} {TaskUtil.GetMd5("ab12.tar.gz")}");
+            Assert.Equal("dir/细胞 图.svg", TaskUtil.GetFilePath("https://bucket.oss.example/dir/细胞 图.svg"));
         }
     }
 
@@ -290,7 +291,10 @@ namespace Quasaren.Minedex.PPT.Tests
         protected HostTests(World world)
         {
             this.world = world;
+            var avatar = WorkspaceInitor.Instance().GetAvatarFilePath(UserInfoUtil.GetUserId());
             world.OnUi(() => UserLoginUtil.Logout(false));
+            // Logout removes the avatar about 2 s later, which must not happen during the test.
+            World.WaitFor(() => !File.Exists(avatar), "avatar removed", 5);
             world.Host.Ribbon.ActiveTab = null;
         }
 

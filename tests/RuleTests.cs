@@ -43,6 +43,19 @@ namespace Quasaren.Minedex.PPT.Tests
         }
 
         [Fact]
+        public void AvatarThatCannotBeDownloadedIsNotAskedForAgainAndAgain()
+        {
+            var user = new User { UserId = "u8", NickName = "赵老师", HeadImg = world.Api.BaseUrl + "oss/files/none.png" };
+            world.OnUi(() => UserLoginUtil.SaveLoginData(JsonConvert.SerializeObject(user), false));
+            System.Func<int> asked = () => world.Api.Requests.ToArray().Count(r => r.Contains("none.png"));
+            World.WaitFor(() => asked() > 0, "avatar asked for");
+            System.Threading.Thread.Sleep(1000);
+            var count = asked();
+            System.Threading.Thread.Sleep(1000);
+            Assert.Equal(count, asked());
+        }
+
+        [Fact]
         public void EachPresentationHasItsPaneAndTheActiveOneIsUsed()
         {
             var first = world.Host.App.ActivePresentation;
@@ -51,6 +64,9 @@ namespace Quasaren.Minedex.PPT.Tests
             var secondPane = Addin.TaskPaneHelper.GetCurrentTaskPane();
             Assert.NotSame(firstPane, secondPane);
             Assert.False(secondPane.Visible);
+            // Save As gives the presentation another name.
+            world.Host.App.ActivePresentation.FullName = UserFile("c.pptx");
+            Assert.Same(secondPane, Addin.TaskPaneHelper.GetCurrentTaskPane());
             world.OnUi(() => world.Host.Activate(first));
             Assert.Same(firstPane, Addin.TaskPaneHelper.GetCurrentTaskPane());
         }

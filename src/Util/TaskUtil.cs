@@ -12,8 +12,9 @@ namespace Quasaren.Minedex.PPT.Util
         public static string GetFilePath(string fileUrl)
         {
             var uri = new Uri(fileUrl);
-            // Strips the leading slash so the result is the object path relative to the bucket.
-            return uri.AbsolutePath.Substring(1);
+            // Strips the leading slash so the result is the object path relative to the bucket,
+            // unescaped as the object's name is.
+            return Uri.UnescapeDataString(uri.AbsolutePath.Substring(1));
         }
 
         public static string GetOssBucket(string fileUrl)

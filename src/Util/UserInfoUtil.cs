@@ -10,6 +10,8 @@ namespace Quasaren.Minedex.PPT.Util
     public static class UserInfoUtil
     {
         private const string KeyPath = @"Software\Minedex\PPT";
+        // Mono's file-backed registry gives wrong values when threads open the key at once.
+        private static readonly object RegistryLock = new object();
 
         public static string GetWorkspace()
         {
@@ -51,6 +53,7 @@ namespace Quasaren.Minedex.PPT.Util
 
         private static string GetValue(string name)
         {
+            lock (RegistryLock)
             using (var key = Registry.CurrentUser.OpenSubKey(KeyPath))
             {
                 return key?.GetValue(name) as string;
@@ -59,6 +62,7 @@ namespace Quasaren.Minedex.PPT.Util
 
         private static void SetValue(string name, string value)
         {
+            lock (RegistryLock)
             using (var key = Registry.CurrentUser.CreateSubKey(KeyPath))
             {
                 if (value == null)

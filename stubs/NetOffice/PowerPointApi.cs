@@ -12,7 +12,10 @@ namespace NetOffice.PowerPointApi
             FullName = fullName;
         }
 
-        public string FullName { get; }
+        /// <summary>
+        /// Changes when the presentation is saved under another name.
+        /// </summary>
+        public string FullName { get; set; }
     }
 
     public class TextRange

@@ -389,7 +389,8 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         
         /// <summary>
         /// For a logged-in user without a cached avatar, this returns the default now. It then
-        /// downloads in the background and invalidates, so the next callback finds the saved file.
+        /// downloads in the background and invalidates once the file is saved, so the next
+        /// callback finds it.
         /// </summary>
         private Bitmap gethUserHeadImage(NetOffice.OfficeApi.IRibbonControl control)
         {
@@ -408,8 +409,10 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
 
             Task.Run((() =>
             {
-                DownloadUserHeadImage();
-                Invalidate();
+                if (DownloadUserHeadImage())
+                {
+                    Invalidate();
+                }
             }));
 
             return defaultBitmap;
@@ -429,20 +432,23 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         }
 
         /// <summary>
-        /// Does nothing when the API returns no image.
+        /// Does nothing and returns false when the API returns no image.
         /// </summary>
-        private void DownloadUserHeadImage()
+        private bool DownloadUserHeadImage()
         {
             var userId = UserInfoUtil.GetUserId();
             var path = WorkspaceInitor.Instance().GetAvatarFilePath(userId);
             var image = UserApi.GetUserHeadImage();
             if (image == null)
             {
-                return;
+                return false;
             }
-            var bitmap = new Bitmap(image);
-
-            bitmap.Save(path);
+            using (image)
+            using (var bitmap = new Bitmap(image))
+            {
+                bitmap.Save(path);
+            }
+            return true;
         }
         
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NetOffice.OfficeApi;
+using NetOffice.PowerPointApi;
 using NetOffice.PowerPointApi.GlobalHelperModules;
 using Quasaren.Minedex.PPT.Helper.Logger;
 using Quasaren.Minedex.PPT.UI.Control;
@@ -10,13 +11,14 @@ using Quasaren.Minedex.PPT.Util;
 namespace Quasaren.Minedex.PPT.Helper.Addin
 {
     /// <summary>
-    /// Keeps one custom task pane per presentation, keyed by the presentation's FullName.
+    /// Keeps one custom task pane per presentation, found by the FullName that presentation has
+    /// now, which changes when it is saved under another name.
     /// </summary>
     internal class TaskPaneHelper
     {
         private NetOffice.OfficeApi.ICTPFactory TaskPaneFactory;
         
-        private Dictionary<string, _CustomTaskPane> CustomTaskPaneDict = new Dictionary<string, _CustomTaskPane>();
+        private Dictionary<Presentation, _CustomTaskPane> CustomTaskPaneDict = new Dictionary<Presentation, _CustomTaskPane>();
 
         public TaskPaneHelper(ICTPFactory taskPaneFactory)
         {
@@ -46,7 +48,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
             try
             {
                 string fileName = GlobalModule.ActivePresentation.FullName;
-                taskPane = CustomTaskPaneDict[fileName];
+                taskPane = CustomTaskPaneDict.First(item => GetFullName(item.Key) == fileName).Value;
                 
             }
             catch
@@ -164,12 +166,27 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         /// </summary>
         private void SetTaskPaneDict(_CustomTaskPane customTaskPane)
         {
-            string fileName = GlobalModule.ActivePresentation.FullName;
-            if (CustomTaskPaneDict.ContainsKey(fileName))
+            Presentation presentation = GlobalModule.ActivePresentation;
+            if (CustomTaskPaneDict.Keys.Any(item => GetFullName(item) == presentation.FullName))
             {
                 return;
             }
-            CustomTaskPaneDict.Add(fileName,customTaskPane);
+            CustomTaskPaneDict.Add(presentation,customTaskPane);
+        }
+
+        /// <summary>
+        /// Null once the presentation is closed, as its FullName can no longer be read.
+        /// </summary>
+        private static string GetFullName(Presentation presentation)
+        {
+            try
+            {
+                return presentation.FullName;
+            }
+            catch
+            {
+                return null;
+            }
         }
 
         public void ShowProgress(string componentId)

@@ -14,6 +14,8 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
     class MQSender {
         private static MQSender mQSender;
         private DealerSocket clientSocket;
+        // Messages wait here and are sent on the poller's thread, the only one that uses the socket.
+        private NetMQQueue<string> sendQueue = new NetMQQueue<string>();
 
         private string clientId;
 
@@ -27,7 +29,9 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
             clientId = strPid + "_" + strRand;
             clientSocket.Options.Identity = Encoding.Default.GetBytes(clientId);
             clientSocket.ReceiveReady += Client_ReceiveReady;
+            sendQueue.ReceiveReady += (sender, e) => clientSocket.SendMoreFrameEmpty().SendFrame(e.Queue.Dequeue());
             poller.Add(clientSocket);
+            poller.Add(sendQueue);
             poller.RunAsync();
         }
 
@@ -159,7 +163,7 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
 
         private void SendMessage(string message) {
             Console.WriteLine("send message:{0}", message);
-            clientSocket.SendMoreFrameEmpty().SendFrame(message);
+            sendQueue.Enqueue(message);
         }
 
         void Client_ReceiveReady(object sender, NetMQSocketEventArgs e) {

@@ -46,7 +46,7 @@ namespace Quasaren.Minedex.PPT.Helper.Setting {
                 return JsonConvert.DeserializeObject<UserSetting>(System.IO.File.ReadAllText(filePath));
             }
             catch (Exception error) {
-                Log.Error(MethodBase.GetCurrentMethod().GetType(), error.Message);
+                Log.Error(MethodBase.GetCurrentMethod().DeclaringType, error.Message);
                 return new UserSetting();
             }
         }
@@ -58,7 +58,7 @@ namespace Quasaren.Minedex.PPT.Helper.Setting {
                 System.IO.File.WriteAllText(filePath, settingJsonStr);
             }
             catch (Exception error) {
-                Log.Error(MethodBase.GetCurrentMethod().GetType(), error.Message);
+                Log.Error(MethodBase.GetCurrentMethod().DeclaringType, error.Message);
             }
         }
 
