@@ -44,14 +44,28 @@ namespace Quasaren.Minedex.PPT.Tests
             Api.Start();
             App = new AppRouter(Path.Combine(Workspace, "downloads"));
             App.Start();
-            var ui = new Thread(() =>
+            // Now and then under Mono the UI thread ends before the window is built: start it again.
+            Exception startError = null;
+            for (var tries = 0; tries < 3 && (Host == null || !Host.Started.IsSet); tries++)
             {
-                Host = new HostForm(Path.Combine(Workspace, "课件.pptx"));
-                System.Windows.Forms.Application.Run(Host);
-            }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            WaitFor(() => Host != null && Host.Started.IsSet, "host started", 60);
+                var ui = new Thread(() =>
+                {
+                    try
+                    {
+                        Host = new HostForm(Path.Combine(Workspace, "课件.pptx"));
+                    }
+                    catch (Exception e)
+                    {
+                        startError = e;
+                        return;
+                    }
+                    System.Windows.Forms.Application.Run(Host);
+                }) { IsBackground = true };
+                ui.SetApartmentState(ApartmentState.STA);
+                ui.Start();
+                WaitFor(() => Host != null && Host.Started.IsSet || !ui.IsAlive, "host started", 60);
+            }
+            WaitFor(() => Host != null && Host.Started.IsSet, "host started " + startError, 1);
         }
 
         public void WriteConfig(string json)
