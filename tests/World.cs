@@ -46,7 +46,8 @@ namespace Quasaren.Minedex.PPT.Tests
             App.Start();
             // Now and then under Mono the UI thread ends before the window is built: start it again.
             Exception startError = null;
-            for (var tries = 0; tries < 3 && (Host == null || !Host.Started.IsSet); tries++)
+            Func<bool> started = () => Host != null && Host.Started.IsSet;
+            for (var tries = 0; tries < 3 && !started(); tries++)
             {
                 var ui = new Thread(() =>
                 {
@@ -63,9 +64,9 @@ namespace Quasaren.Minedex.PPT.Tests
                 }) { IsBackground = true };
                 ui.SetApartmentState(ApartmentState.STA);
                 ui.Start();
-                WaitFor(() => Host != null && Host.Started.IsSet || !ui.IsAlive, "host started", 60);
+                WaitFor(() => started() || !ui.IsAlive, "host started", 60);
             }
-            WaitFor(() => Host != null && Host.Started.IsSet, "host started " + startError, 1);
+            WaitFor(started, "host started " + startError, 1);
         }
 
         public void WriteConfig(string json)

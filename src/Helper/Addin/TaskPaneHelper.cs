@@ -167,7 +167,8 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         private void SetTaskPaneDict(_CustomTaskPane customTaskPane)
         {
             Presentation presentation = GlobalModule.ActivePresentation;
-            if (CustomTaskPaneDict.Keys.Any(item => GetFullName(item) == presentation.FullName))
+            string fileName = presentation.FullName;
+            if (CustomTaskPaneDict.Keys.Any(item => GetFullName(item) == fileName))
             {
                 return;
             }
