@@ -78,12 +78,12 @@ namespace Quasaren.Minedex.PPT
 
         public void OnMateriaGroupClick(IRibbonControl control)
         {
-            RibbonHelper.OnMateriaGroupClick(control.Id);
+            RibbonHelper.OnMaterialGroupClick(control.Id);
         }
 
         public void OnMateriaGroupToggle(IRibbonControl control, bool pressed)
         {
-            RibbonHelper.OnMateriaGroupClick(control.Id);
+            RibbonHelper.OnMaterialGroupClick(control.Id);
         }
 
         public void OnSoftwareGroupClick(IRibbonControl control)

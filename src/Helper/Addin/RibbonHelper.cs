@@ -36,7 +36,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         /// Pressed state of the three material toggle buttons. At most one is true, because every
         /// change resets all three first.
         /// </summary>
-        private Dictionary<string, bool> MateriaGroupPressedDict;
+        private Dictionary<string, bool> MaterialGroupPressedDict;
 
         public RibbonHelper(NetOffice.OfficeApi.Native.IRibbonUI ribbon, TaskPaneHelper taskPaneHelper)
         {
@@ -61,7 +61,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
             }
         }
 
-        public void OnMateriaGroupClick(string controlId)
+        public void OnMaterialGroupClick(string controlId)
         {
             switch (controlId)
             {
@@ -113,7 +113,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
 
         public bool UserInfoVisible(NetOffice.OfficeApi.IRibbonControl control)
         {
-            return IsShowUseInfo(control);
+            return IsShowUserInfo(control);
         }
         
         public string GetUserName(NetOffice.OfficeApi.IRibbonControl control)
@@ -148,7 +148,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         /// </summary>
         public string GetSelectedMaterialButton()
         {
-            foreach (KeyValuePair<string, bool> item in MateriaGroupPressedDict)
+            foreach (KeyValuePair<string, bool> item in MaterialGroupPressedDict)
             {
                 if (item.Value)
                 {
@@ -226,7 +226,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         /// "userInfo" is visible only when logged in and "header" only when logged out. Every other
         /// control is always visible.
         /// </summary>
-        private bool IsShowUseInfo(NetOffice.OfficeApi.IRibbonControl control)
+        private bool IsShowUserInfo(NetOffice.OfficeApi.IRibbonControl control)
         {
             if (control.Id.Equals("userInfo"))
             {
@@ -381,7 +381,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
                 case "update":
                     return new Bitmap(Resources.update);
                 case "userInfo":
-                    return gethUserHeadImage(control);
+                    return GetUserHeadImage(control);
                 default:
                     return new Bitmap(Resources.collection);
             }
@@ -392,7 +392,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         /// downloads in the background and invalidates once the file is saved, so the next
         /// callback finds it.
         /// </summary>
-        private Bitmap gethUserHeadImage(NetOffice.OfficeApi.IRibbonControl control)
+        private Bitmap GetUserHeadImage(NetOffice.OfficeApi.IRibbonControl control)
         {
             var defaultBitmap = new Bitmap(Resources.headImg);
 
@@ -502,9 +502,9 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         {
             ResetMaterialGroup();
 
-            if (MateriaGroupPressedDict.ContainsKey(type))
+            if (MaterialGroupPressedDict.ContainsKey(type))
             {
-                MateriaGroupPressedDict[type] = true;
+                MaterialGroupPressedDict[type] = true;
             }
             
             Invalidate();
@@ -512,9 +512,9 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         
         private bool GetMaterialGroupPressed(string type)
         {
-            if (MateriaGroupPressedDict.ContainsKey(type))
+            if (MaterialGroupPressedDict.ContainsKey(type))
             {
-                return MateriaGroupPressedDict[type];
+                return MaterialGroupPressedDict[type];
             }
             
             return false;
@@ -526,11 +526,11 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         /// </summary>
         private void ResetMaterialGroup()
         {
-            MateriaGroupPressedDict = new Dictionary<string, bool>();
+            MaterialGroupPressedDict = new Dictionary<string, bool>();
             
-            MateriaGroupPressedDict.Add("componentLib", false);
-            MateriaGroupPressedDict.Add("collection", false);
-            MateriaGroupPressedDict.Add("downloadList", false);
+            MaterialGroupPressedDict.Add("componentLib", false);
+            MaterialGroupPressedDict.Add("collection", false);
+            MaterialGroupPressedDict.Add("downloadList", false);
         }
     }
 }
