@@ -118,7 +118,7 @@ namespace Quasaren.Minedex.PPT.Tests
             LogIn("13800000001", "minedex1");
             Click("collection");
             Assert.True(Addin.TaskPaneHelper.GetCustomTaskPaneVisibility());
-            Assert.Equal($"{UrlConfig.ComponenCollectionWebUrl}?token=tok-u1001&category=collectionBox", Pane.PageUrl);
+            Assert.Equal($"{UrlConfig.ComponentCollectionWebUrl}?token=tok-u1001&category=collectionBox", Pane.PageUrl);
             Assert.Equal(new object[] { false, true, false }, new[] { "componentLib", "collection", "downloadList" }.Select(id => Get(id, "getPressed")));
             world.OnUi(() => Pane.SetWebBrowserUrl(Pane.PageUrl + "#page2"));
             Click("collection");

@@ -131,7 +131,7 @@ namespace Quasaren.Minedex.PPT.Config
         //组件库网站
         public static string ComponentLibWebUrl = BaseHtmlUrl + "component/component.html";
         //组件收藏网站
-        public static string ComponenCollectionWebUrl = BaseHtmlUrl + "component/collection.html";
+        public static string ComponentCollectionWebUrl = BaseHtmlUrl + "component/collection.html";
         //组件本地库
         public static string ComponentDownloadWebUrl = BaseHtmlUrl + "component/downloaded.html";
 

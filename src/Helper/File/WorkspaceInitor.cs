@@ -49,7 +49,7 @@ namespace Quasaren.Minedex.PPT.Helper.File
             rootPath = UserInfoUtil.GetWorkspace();
             if (rootPath == null || !Directory.Exists(rootPath))
             {
-                rootPath = Path.Combine(GetAvaiableDrive(), "minedexPPT");
+                rootPath = Path.Combine(GetAvailableDrive(), "minedexPPT");
                 UserInfoUtil.SetWorkspace(rootPath);
                 Directory.CreateDirectory(rootPath);
             }
@@ -59,7 +59,7 @@ namespace Quasaren.Minedex.PPT.Helper.File
         /// Takes the first ready fixed drive other than C:, and falls back to C:\. Example: with
         /// fixed drives C: and D:, the root becomes D:\minedexPPT.
         /// </summary>
-        private static string GetAvaiableDrive()
+        private static string GetAvailableDrive()
         {
             DriveInfo[] dif = DriveInfo.GetDrives();
 

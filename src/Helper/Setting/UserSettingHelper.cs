@@ -28,7 +28,7 @@ namespace Quasaren.Minedex.PPT.Helper.Setting {
                 var userSetting = new UserSetting();
                 var enableTest = ConfigUtil.GetConfigValue("enableTest");
                 if (enableTest != null && enableTest.ToString().Equals(bool.TrueString)) {
-                    userSetting = GetEnabledUseSetting();
+                    userSetting = GetEnabledUserSetting();
                 }
                 else if (UserInfoUtil.GetIsLogin()) {
                     userSetting = UserApi.GetUserSetting();
@@ -62,7 +62,7 @@ namespace Quasaren.Minedex.PPT.Helper.Setting {
             }
         }
 
-        private UserSetting GetEnabledUseSetting() {
+        private UserSetting GetEnabledUserSetting() {
             var result = new UserSetting() {
                 minedexTabSelected = true,
                 suggestion = true

@@ -43,7 +43,7 @@ namespace Quasaren.Minedex.PPT.UI.Control
             switch (componentTab)
             {
                 case "collection":
-                    LoadComponentPage(UrlConfig.ComponenCollectionWebUrl, CommonConstant.ComponentCollection);
+                    LoadComponentPage(UrlConfig.ComponentCollectionWebUrl, CommonConstant.ComponentCollection);
                     break;
                 case "downloadList":
                     LoadComponentPage(UrlConfig.ComponentDownloadWebUrl, CommonConstant.ComponentDownloadList);
