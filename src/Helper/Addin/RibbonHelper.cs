@@ -289,7 +289,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
 
         private void StoreAction()
         {
-            Log.Info(GetType(),$"用户:{UserInfoUtil.GetUserInfo()?.NickName},点击{"星光精品"}");
+            Log.Info(GetType(),$"用户:{UserInfoUtil.GetUserInfo()?.NickName},点击星光精品");
             MQSender.GetInstance().OpenMinedexStore();
         }
 
@@ -407,13 +407,13 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
                 return localBitmap;
             }
 
-            Task.Run((() =>
+            Task.Run(() =>
             {
                 if (DownloadUserHeadImage())
                 {
                     Invalidate();
                 }
-            }));
+            });
 
             return defaultBitmap;
         }

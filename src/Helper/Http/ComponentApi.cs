@@ -38,7 +38,7 @@ namespace Quasaren.Minedex.PPT.Helper.Http {
                 RestRequest request;
                 SetToken.SetUserToken(out client, out request, UrlConfig.ComponentDownloadUrl, Method.POST);
                 request.AddUrlSegment("componentId", id);
-                client.ExecutePostAsync(request, new System.Threading.CancellationToken());
+                client.ExecutePostAsync(request);
             }
             catch (Exception error) {
                 Log.Error(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType, error.Message);

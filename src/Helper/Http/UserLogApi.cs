@@ -17,7 +17,7 @@ namespace Quasaren.Minedex.PPT.Helper.Http {
                 RestRequest request;
                 SetToken.SetUserToken(out client, out request, UrlConfig.LoginInfoUrl, Method.POST);
                 request.AddJsonBody(loginInfo);
-                client.ExecutePostAsync(request, new System.Threading.CancellationToken());
+                client.ExecutePostAsync(request);
             }
             catch (Exception error) {
                 Log.Error(MethodBase.GetCurrentMethod().DeclaringType, error.Message);
@@ -31,7 +31,7 @@ namespace Quasaren.Minedex.PPT.Helper.Http {
                 SetToken.SetUserToken(out client, out request, UrlConfig.LogUrl, Method.POST);
                 request.AddParameter("device", HardwareInfo.GetCpuID());
                 request.AddParameter("url", logUrl);
-                client.ExecutePostAsync(request, new System.Threading.CancellationToken());
+                client.ExecutePostAsync(request);
             }
             catch (Exception error) {
                 Log.Error(MethodBase.GetCurrentMethod().DeclaringType, error.Message);
@@ -45,7 +45,7 @@ namespace Quasaren.Minedex.PPT.Helper.Http {
                 RestRequest request;
                 SetToken.SetUserToken(out client, out request, UrlConfig.DeviceUrl, Method.POST);
                 request.AddJsonBody(userDevice);
-                client.ExecutePostAsync(request, new System.Threading.CancellationToken());
+                client.ExecutePostAsync(request);
             }
            
             catch (Exception error) {
