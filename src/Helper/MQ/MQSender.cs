@@ -22,11 +22,7 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
         private MQSender() {
             var poller = new NetMQPoller();
             clientSocket = new DealerSocket("tcp://localhost:58585");
-            var strPid = Process.GetCurrentProcess().Id.ToString("X");
-            var rand = new Random();
-            var num = rand.Next(0, 10);
-            var strRand = num.ToString("X");
-            clientId = strPid + "_" + strRand;
+            clientId = Process.GetCurrentProcess().Id.ToString("X") + "_" + new Random().Next(0, 10).ToString("X");
             clientSocket.Options.Identity = Encoding.Default.GetBytes(clientId);
             clientSocket.ReceiveReady += Client_ReceiveReady;
             sendQueue.ReceiveReady += (sender, e) => clientSocket.SendMoreFrameEmpty().SendFrame(e.Queue.Dequeue());
@@ -47,18 +43,15 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
         /// </summary> 
         public void OpenMinedexStore() {
             MQPublishMessage publishMessage = new MQPublishMessage(MQActionConstant.Publish, MQEventNameConstant.ClickRibbon, clientId);
-            string eventBodyStr = JsonConvert.SerializeObject(new MQRibbonEventBody(MQRibbonConstant.SortIdResCenter, MQRibbonConstant.ResTypeMinedex));
-            publishMessage.event_body = eventBodyStr;
-            var messageJsonStr = JsonConvert.SerializeObject(publishMessage);
-            SendMessage(messageJsonStr);
+            publishMessage.event_body = JsonConvert.SerializeObject(new MQRibbonEventBody(MQRibbonConstant.SortIdResCenter, MQRibbonConstant.ResTypeMinedex));
+            SendMessage(JsonConvert.SerializeObject(publishMessage));
         }
 
         private void ActivateClient() {
             var messageDic = new Dictionary<string, object>();
             messageDic.Add("action", "activate");
             messageDic.Add("client_id", clientId);
-            var messageJsonStr = JsonConvert.SerializeObject(messageDic);
-            SendMessage(messageJsonStr);
+            SendMessage(JsonConvert.SerializeObject(messageDic));
         }
 
         public void RegisterClient() {
@@ -67,8 +60,7 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
             messageDic.Add("chained", false);
             messageDic.Add("client_id", clientId);
             messageDic.Add("target_pid", "0000");
-            var messageJsonStr = JsonConvert.SerializeObject(messageDic);
-            SendMessage(messageJsonStr);
+            SendMessage(JsonConvert.SerializeObject(messageDic));
         }
       
         /// <summary>
@@ -94,10 +86,8 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
                 window_insert_after = windowIndex.ToString(),
                 no_mask = noMask.ToString()
             };
-            string eventBodyStr = JsonConvert.SerializeObject(eventBodyMessage);
-            publishMessage.event_body = eventBodyStr;
-            var messageJsonStr = JsonConvert.SerializeObject(publishMessage);
-            SendMessage(messageJsonStr);
+            publishMessage.event_body = JsonConvert.SerializeObject(eventBodyMessage);
+            SendMessage(JsonConvert.SerializeObject(publishMessage));
         }
 
         /// <summary>
@@ -107,10 +97,8 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
             MQPublishMessage publishMessage = new MQPublishMessage(MQActionConstant.Publish, MQEventNameConstant.AddInHelper, clientId);
             var loginEventMessageBody = new MQLoginEventBody(MQRibbonConstant.SortIdMinedexLogin,
                 MQRibbonConstant.MinedexLoginType, account, password, "", minedexId);
-            string eventBodyStr = JsonConvert.SerializeObject(loginEventMessageBody);
-            publishMessage.event_body = eventBodyStr;
-            var messageJsonStr = JsonConvert.SerializeObject(publishMessage);
-            SendMessage(messageJsonStr);
+            publishMessage.event_body = JsonConvert.SerializeObject(loginEventMessageBody);
+            SendMessage(JsonConvert.SerializeObject(publishMessage));
         }
         /// <summary>
         /// 发送推出登录消息
@@ -119,19 +107,15 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
             MQPublishMessage publishMessage = new MQPublishMessage(MQActionConstant.Publish, MQEventNameConstant.AddInHelper, clientId);
             var logoutEventMessageBody = new MQLoginEventBody(MQRibbonConstant.SortIdMinedexLogin,
                 MQRibbonConstant.MinedexLogoutType, account, "", "", "");
-            string eventBodyStr = JsonConvert.SerializeObject(logoutEventMessageBody);
-            publishMessage.event_body = eventBodyStr;
-            var messageJsonStr = JsonConvert.SerializeObject(publishMessage);
-            SendMessage(messageJsonStr);
+            publishMessage.event_body = JsonConvert.SerializeObject(logoutEventMessageBody);
+            SendMessage(JsonConvert.SerializeObject(publishMessage));
         }
 
         public void OpenUpdateForm()
         {
             MQPublishMessage publishMessage = new MQPublishMessage(MQActionConstant.Publish, MQEventNameConstant.ClickRibbon, clientId);
-            string eventBodyStr = JsonConvert.SerializeObject(new MQRibbonEventBody(MQRibbonConstant.SortIdClickAbout, MQRibbonConstant.ResTypeUpdate));
-            publishMessage.event_body = eventBodyStr;
-            var messageJsonStr = JsonConvert.SerializeObject(publishMessage);
-            SendMessage(messageJsonStr);
+            publishMessage.event_body = JsonConvert.SerializeObject(new MQRibbonEventBody(MQRibbonConstant.SortIdClickAbout, MQRibbonConstant.ResTypeUpdate));
+            SendMessage(JsonConvert.SerializeObject(publishMessage));
         }
     
         /// <summary>
@@ -144,21 +128,17 @@ namespace Quasaren.Minedex.PPT.Helper.MQ {
             dataDictionary.Add("component", component);
             var eventBodyMessage = new MQRibbonEventBody(MQRibbonConstant.SortIdInsertComponent, "");
             eventBodyMessage.data = JsonConvert.SerializeObject(dataDictionary);
-            string eventBodyStr = JsonConvert.SerializeObject(eventBodyMessage);
-            publishMessage.event_body = eventBodyStr;
-            var messageJsonStr = JsonConvert.SerializeObject(publishMessage);
-            SendMessage(messageJsonStr);
+            publishMessage.event_body = JsonConvert.SerializeObject(eventBodyMessage);
+            SendMessage(JsonConvert.SerializeObject(publishMessage));
         }
 
         /// <summary>
         /// 发送订阅消息
         /// </summary>
         public void SendSubscribeMessage() {
-            var messageJsonStr = JsonConvert.SerializeObject(new MQSubscribeMessage(MQEventNameConstant.LoginMsg, clientId));
-            SendMessage(messageJsonStr);
+            SendMessage(JsonConvert.SerializeObject(new MQSubscribeMessage(MQEventNameConstant.LoginMsg, clientId)));
 
-            var message2JsonStr = JsonConvert.SerializeObject(new MQSubscribeMessage(MQEventNameConstant.MinedexInsertResult, clientId));
-            SendMessage(message2JsonStr);
+            SendMessage(JsonConvert.SerializeObject(new MQSubscribeMessage(MQEventNameConstant.MinedexInsertResult, clientId)));
         }
 
         private void SendMessage(string message) {
