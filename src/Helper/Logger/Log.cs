@@ -48,22 +48,18 @@ namespace Quasaren.Minedex.PPT.Helper.Logger {
         }
 
         static public void Error(Type type, String message) {
-            ILog log = GetLog(type);
-            log.Error(message);
+            GetLog(type).Error(message);
         }
 
         static public void Info(Type type, String message) {
-            ILog log = GetLog(type);
-            log.Info(message);
+            GetLog(type).Info(message);
         }
         static public void Debug(Type type, String message)
         {
-            ILog log = GetLog(type);
-            log.Debug(message);
+            GetLog(type).Debug(message);
         }
         static public void Warn(Type type, String message) {
-            ILog log = GetLog(type);
-            log.Warn(message);
+            GetLog(type).Warn(message);
         }
     }
 }
