@@ -61,9 +61,7 @@ namespace Quasaren.Minedex.PPT.Helper.File
         /// </summary>
         private static string GetAvailableDrive()
         {
-            DriveInfo[] dif = DriveInfo.GetDrives();
-
-            foreach (var item in dif)
+            foreach (var item in DriveInfo.GetDrives())
             {
                 if (item.IsReady && item.DriveType == DriveType.Fixed && item.Name != @"C:\")
                 {
@@ -115,9 +113,7 @@ namespace Quasaren.Minedex.PPT.Helper.File
         /// </summary>
         public bool CheckComponentDir(string userId, string componentId)
         {
-            var path = Path.Combine(GetComponentDir(userId), componentId);
-
-            return Directory.Exists(path);
+            return Directory.Exists(Path.Combine(GetComponentDir(userId), componentId));
         }
 
         public string GetUserDir(string userId)
@@ -137,9 +133,7 @@ namespace Quasaren.Minedex.PPT.Helper.File
 
         public string GetCoverImageDir()
         {
-            var path = "";
-
-            return path;
+            return "";
         }
 
         public string GetActivityDir()
@@ -151,14 +145,12 @@ namespace Quasaren.Minedex.PPT.Helper.File
 
         public string GetActivityFilePath()
         {
-            var path = Path.Combine(GetActivityDir(), "activity.json");
-            return path;
+            return Path.Combine(GetActivityDir(), "activity.json");
         }
 
         public string GetAvatarFilePath(string userId)
         {
-            var path = Path.Combine(GetUserDir(userId), string.Format("{0}.png", userId));
-            return path;
+            return Path.Combine(GetUserDir(userId), string.Format("{0}.png", userId));
         }
 
         /// <summary>
@@ -184,8 +176,7 @@ namespace Quasaren.Minedex.PPT.Helper.File
 
         public string GetUserSettingFilePath(string userId)
         {
-            var path = Path.Combine(GetUserDir(userId), "setting.json");
-            return path;
+            return Path.Combine(GetUserDir(userId), "setting.json");
         }
     }
 }
