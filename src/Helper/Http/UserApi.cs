@@ -96,8 +96,7 @@ namespace Quasaren.Minedex.PPT.Helper.Http {
                 RestRequest request;
                 SetToken.SetUserToken(out client, out request, UrlConfig.UserSettingUrl, Method.GET);
                 var response = client.Get<Dictionary<string, object>>(request);
-                var result = JsonConvert.DeserializeObject<UserSetting>(JsonConvert.SerializeObject(response.Data));
-                return result;
+                return JsonConvert.DeserializeObject<UserSetting>(JsonConvert.SerializeObject(response.Data));
             }
             catch (Exception error) {
                 Log.Error(MethodBase.GetCurrentMethod().DeclaringType, error.Message);

@@ -63,11 +63,10 @@ namespace Quasaren.Minedex.PPT.Helper.Setting {
         }
 
         private UserSetting GetEnabledUserSetting() {
-            var result = new UserSetting() {
+            return new UserSetting() {
                 minedexTabSelected = true,
                 suggestion = true
             };
-            return result;
         }
     }
 }
