@@ -195,8 +195,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
             }
 
             var loginForm = new LoginForm();
-            var url = $"{UrlConfig.LoginWebUrl}?version={CommonUtil.GetAssemblyVersion()}";
-            loginForm.SetUrl(url);
+            loginForm.SetUrl($"{UrlConfig.LoginWebUrl}?version={CommonUtil.GetAssemblyVersion()}");
             loginForm.TopMost = true;
             loginForm.Show();
         }
@@ -274,7 +273,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
                     return nickName.Substring(0, 8) + "...\n";
                 }
 
-                return UserInfoUtil.GetUserInfo()?.NickName + "\n";
+                return nickName + "\n";
             }
             
             if (control.Id.Equals("header"))
@@ -336,8 +335,8 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
             }
 
             Log.Info(GetType(), $"用户:{UserInfoUtil.GetUserInfo()?.NickName},点击 意见反馈");
-            var Url = $"{UrlConfig.FeedbackUrl}?token={UserInfoUtil.GetUserToken()}&version={CommonUtil.GetAssemblyVersion()}";
-            MQSender.GetInstance().OpenCommonForm(Url, "意见反馈", 320, 440, "", "", 1, "FF00CAAF", 0, 0);
+            var url = $"{UrlConfig.FeedbackUrl}?token={UserInfoUtil.GetUserToken()}&version={CommonUtil.GetAssemblyVersion()}";
+            MQSender.GetInstance().OpenCommonForm(url, "意见反馈", 320, 440, "", "", 1, "FF00CAAF", 0, 0);
         }
         
         private void UpdateAction()
@@ -480,8 +479,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
         {
             if (!InternetUtil.CheckNetworkStatus())
             {
-                Toast toast = new Toast("网络已断开，请稍后重试");
-                toast.Show();
+                new Toast("网络已断开，请稍后重试").Show();
                 return true;
             }
 

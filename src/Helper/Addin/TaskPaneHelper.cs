@@ -41,8 +41,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
 
             if (!SystemInfoUtil.IsMSOffice())
             {
-                taskPane = CustomTaskPaneDict.Values.First();
-                return taskPane;
+                return CustomTaskPaneDict.Values.First();
             }
 
             try
@@ -80,8 +79,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
             }
             catch (Exception e)
             {
-                var message = $"创建素材库边栏失败，错误.{Environment.NewLine}{Environment.NewLine}{e.Message}";
-                Log.Error(GetType(),message);
+                Log.Error(GetType(), $"创建素材库边栏失败，错误.{Environment.NewLine}{Environment.NewLine}{e.Message}");
             }
             
         }
@@ -136,9 +134,7 @@ namespace Quasaren.Minedex.PPT.Helper.Addin
             }
 
 
-            string selectTab = componentUserControl.selectTab;
-
-            if (ribbonComponentType.Equals(selectTab))
+            if (ribbonComponentType.Equals(componentUserControl.selectTab))
             {
                 return;
             }
